@@ -1,6 +1,4 @@
 using System;
-using SAP.Data.OData.Utils;
-using Windows.Storage.Streams;
 using Windows.Web.Http;
 using lodatawinrt;
 using SAP.Net.Http;

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
-using SAP.Data.OData.Utils;
  
 using Windows.Web.Http;
 using Windows.Web.Http.Filters;
 using Windows.Web.Http.Headers;
 using SAP.Net.Http;
 using lodatawinrt;
-using Utils = lodatawinrt.Utils;
 using HttpClient = SAP.Net.Http.HttpClient;
 
 namespace SAP.Data.OData.Offline.Store

@@ -1,5 +1,4 @@
 using System;
-using SAP.Data.OData.Utils;
 using SAP.Supportability;
 using SAP.Supportability.Logging;
 

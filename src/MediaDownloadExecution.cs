@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using SAP.Data.OData.Utils;
-using Windows.Storage.Streams;
 
 namespace SAP.Data.OData.Offline.Store
 {

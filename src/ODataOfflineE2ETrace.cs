@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SAP.Data.OData.Utils;
 using SAP.Supportability;
 using SAP.Supportability.Tracing;
 

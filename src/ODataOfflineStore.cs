@@ -160,9 +160,9 @@ namespace SAP.Data.OData.Offline.Store
         private void LogOption(string name, string val, string output)
         {
             if (val != null)
-                Logger.Log(LogLevel.INFO, MessageCodeEnum.OPTION_VALUE_LOG, name, output);
+                Logger.Log(LogLevel.INFO, MessageCodeEnum.LOG_STORE_OPTION, name, output);
             else
-                Logger.Log(LogLevel.INFO, MessageCodeEnum.OPTION_VALUE_LOG_NULL, name);
+                Logger.Log(LogLevel.INFO, MessageCodeEnum.LOG_STORE_OPTION_NOT_SET, name);
         }
 
         private void LogOption(string name, string val)
@@ -271,13 +271,13 @@ namespace SAP.Data.OData.Offline.Store
             LogOption("enableHttps", storeOptions.EnableHttps ? "true" : "false");
             LogOption("pageSize", storeOptions.PageSize.ToString());
             foreach (var kvp in storeOptions.GetDefiningRequests())
-                Logger.Log(LogLevel.INFO, MessageCodeEnum.OPTION_DEFINING_REQUEST_LOG, kvp.Value.Name,
+                Logger.Log(LogLevel.INFO, MessageCodeEnum.LOG_DEFINING_REQUEST, kvp.Value.Name,
                     kvp.Value.URL, kvp.Value.RetrieveStreams);
             // Header and cookie values are masked, and only their names appear in the log.
             foreach (var kvp in storeOptions.CustomHeaders)
-                Logger.Log(LogLevel.INFO, MessageCodeEnum.OPTION_CUSTOM_HEADER_LOG, kvp.Key, "***");
+                Logger.Log(LogLevel.INFO, MessageCodeEnum.LOG_CUSTOM_HEADER, kvp.Key, "***");
             foreach (var kvp in storeOptions.CustomCookies)
-                Logger.Log(LogLevel.INFO, MessageCodeEnum.OPTION_CUSTOM_COOKIE_LOG, kvp.Key, "***");
+                Logger.Log(LogLevel.INFO, MessageCodeEnum.LOG_CUSTOM_COOKIE, kvp.Key, "***");
 
             if (storeOptions.ServiceRoot != null) storeInfo.service_root = storeOptions.ServiceRoot;
             if (storeOptions.StoreEncryptionKey != null) storeInfo.store_encryption_key = storeOptions.StoreEncryptionKey;
@@ -549,7 +549,7 @@ namespace SAP.Data.OData.Offline.Store
                 inner_error = cRequestFailure.InnerError;
             // The exception is built even when no delegate is set. In that case the failure is
             // simply dropped here.
-            exception = ODataOfflineException.CreateWithCode(MessageCodeEnum.REQUEST_ERROR, error_code, error_message, inner_error);
+            exception = ODataOfflineException.CreateWithCode(MessageCodeEnum.PRODUCER_ERROR, error_code, error_message, inner_error);
 
             if (store.RequestErrorDelegate != null)
             {
@@ -568,7 +568,7 @@ namespace SAP.Data.OData.Offline.Store
 
                 requestExec = new RequestExecution(requestParam, response);
 
-                Logger.Log(LogLevel.DEBUG, MessageCodeEnum.REQUEST_ERROR_DELEGATE_CALL_LOG, customTag);
+                Logger.Log(LogLevel.DEBUG, MessageCodeEnum.CALLING_REQUEST_FAILED_DELEGATE, customTag);
 
                 // The delegate runs inside this callback. Any exception it throws is not caught
                 // here.
@@ -637,7 +637,7 @@ namespace SAP.Data.OData.Offline.Store
                     if (metadataResponse.GetResponseType() == ResponseType.Error)
                         throw ODataOfflineException.CreateWithError(metadataResponse.GetError());
 
-                    if (metadataResponse.GetResponseType() != ResponseType.StreamRead)
+                    if (metadataResponse.GetResponseType() != ResponseType.Stream)
                         throw ODataOfflineException.CreateWithCode(MessageCodeEnum.WRONG_METHOD_FOR_STREAM_READ);
 
                     responseResult = RequestConverter.ConvertStreamResponse(metadataResponse);
@@ -647,7 +647,7 @@ namespace SAP.Data.OData.Offline.Store
                     // The response stays open only when a stream result was actually built from
                     // it, because that result reads from it. Every other path, including the
                     // throws above, closes it here.
-                    if (metadataResponse != null && metadataResponse.GetResponseType() == ResponseType.StreamRead
+                    if (metadataResponse != null && metadataResponse.GetResponseType() == ResponseType.Stream
                             && responseResult != null)
                     {
                         //Don't close the response, we need to keep it valid for the stream result.

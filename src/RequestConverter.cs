@@ -18,7 +18,7 @@ namespace SAP.Data.OData.Offline.Store
 		/// when null rather than added empty. For example, code 201 with a location and no etag
 		/// gives "http.code" ["201"] and "http.location".
 		/// </summary>
-		internal static ODataResponseSingle CreateResponseWithCode(int code, IODataPayload payload, ODataType payloadType, string customTag, string location, string etag)
+		internal static ODataResponseSingle CreateResponseWithCode(int code, IODataPayload payload, ODataType payloadType, string customTag, string location = null, string etag = null)
 		{
 			ODataResponseSingle response;
 			Dictionary<string, IEnumerable<string>> odataheaders = new Dictionary<string, IEnumerable<string>>();
@@ -69,6 +69,7 @@ namespace SAP.Data.OData.Offline.Store
 			switch (mode) {
 				case RequestMode.Create:
 					return Method.POST;
+				case RequestMode.Patch:
 				case RequestMode.Merge:
 					return Method.PATCH;
 				case RequestMode.Update:
@@ -315,7 +316,7 @@ namespace SAP.Data.OData.Offline.Store
 					payloadType = ODataType.Metadata;
 					payload = metadata;
 					break;
-				case ResponseType.ErrorResult:
+				case ResponseType.Error:
 					lodatawinrt.Error error = srcResponse.GetError();
 					payloadType = ODataType.Error;
 					payload = new ODataError(error.GetCode().ToString(), error.GetReason());

@@ -223,7 +223,7 @@ namespace SAP.Data.OData.Offline.Store
     // Writes one simple property. An absent source property (null) leaves the target unset. A
     // present property with a null value stores a null Value. Otherwise the CLR type must match
     // the Edm type exactly: no widening, so an int given for Int64 is rejected with
-    // PROPERTY_TYPE_MISMATCH.
+    // INVALID_PROPERTY_VALUE_TYPE.
     string nfStr = null;
     Value tgtPropVal = null;
     string exceptionType = null;
@@ -308,7 +308,7 @@ namespace SAP.Data.OData.Offline.Store
     }            
     if (exceptionType != null)
     {
-        throw ODataOfflineException.CreateWithCode(MessageCodeEnum.PROPERTY_TYPE_MISMATCH, tgtProp.Name, exceptionType);
+        throw ODataOfflineException.CreateWithCode(MessageCodeEnum.INVALID_PROPERTY_VALUE_TYPE, tgtProp.Name, exceptionType);
     }
 
     switch (tgtProp.Type)
