@@ -47,7 +47,7 @@ namespace Tests
             Directory.Delete(Folder, true);
         }
 
-        protected ODataOfflineStoreOptions Options(string name = "store", int pageSize = -1)
+        protected ODataOfflineStoreOptions Options(string name = "store", int pageSize = -1, bool streams = false)
         {
             ODataOfflineStoreOptions options = new ODataOfflineStoreOptions
             {
@@ -56,7 +56,7 @@ namespace Tests
             };
             options.AddDefiningRequest("customers", "Customers", false);
             options.AddDefiningRequest("orders", "Orders", false);
-            options.AddDefiningRequest("photos", "Photos", false);
+            options.AddDefiningRequest("photos", "Photos", streams);
             return options;
         }
 

@@ -366,6 +366,7 @@ namespace lodatawinrt
                     if (text.StartsWith("{") && JsonNode.Parse(text)["__etag"] is JsonNode etag)
                         record["__etag"] = (string)etag;
                     record.Remove("__local");
+                    record.Remove("__error");
                     foreach (JsonNode declared in Links.Where(l => (string)l["src"] == id))
                         declared["local"] = false;
                 }

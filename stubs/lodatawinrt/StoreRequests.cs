@@ -167,23 +167,26 @@ namespace lodatawinrt
         {
             List<Property> keys = set.EntityTypeProperty.Keys.ToList();
             List<string> parts = Split(predicate, ',');
-            string[] literals = new string[keys.Count];
+            Dictionary<string, JsonNode> values = new Dictionary<string, JsonNode>();
             if (parts.Count != keys.Count)
                 throw new EngineException(-10031, "Error at URL position 0: wrong number of key values for entity type \"" + set.EntityTypeProperty.Name + "\".");
             foreach (string part in parts)
             {
                 int eq = part.StartsWith("'") ? -1 : part.IndexOf('=');
-                int index = eq < 0 && keys.Count == 1 ? 0 : keys.FindIndex(k => eq > 0 && k.Name == part.Substring(0, eq));
-                if (index < 0)
+                Property key = eq < 0 && keys.Count == 1 ? keys[0] : keys.FirstOrDefault(k => eq > 0 && k.Name == part.Substring(0, eq));
+                if (key == null)
                     throw new EngineException(eq < 0 ? -10030 : -10032, "Error at URL position 0: invalid key value \"" + part + "\".");
-                literals[index] = Literal(keys[index], ParseLiteral(keys[index].Type, part.Substring(eq + 1)));
+                values[key.Name] = ParseLiteral(key.Type, part.Substring(eq + 1));
             }
-            return set.Name + "(" + string.Join(",", literals) + ")";
+            return KeyId(set, key => values[key.Name]);
         }
 
-        private static string Literal(Property key, JsonNode value)
+        /// <summary>Set(key) or Set(Name=key,...) from the values of the key properties.</summary>
+        private static string KeyId(EntitySet set, Func<Property, JsonNode> value)
         {
-            return Value.ToEdmLiteralForm(ToValue(value, key.Type), key.Type);
+            List<Property> keys = set.EntityTypeProperty.Keys.ToList();
+            return set.Name + "(" + string.Join(",", keys.Select(k => (keys.Count > 1 ? k.Name + "=" : "")
+                + Value.ToEdmLiteralForm(ToValue(value(k), k.Type), k.Type))) + ")";
         }
 
         private static JsonNode ParseLiteral(EdmType type, string text)
@@ -514,14 +517,227 @@ namespace lodatawinrt
                 ?? throw new EngineException(-10071, "Error at URL Position 0: \"" + name + "\" is not a navigation property of \"" + type.GetNamespace().Name + "." + type.Name + "\"")).ToList();
         }
 
+        /// <summary>Changes the store and queues the change for the next flush.</summary>
         private Response Write(RequestSingle request, Target target)
         {
-            throw new EngineException(-10146, "This type of request is not supported.");
+            string tag = request.CustomTag;
+            bool link = request.payload is string && (target.Kind == Kind.Links || target.Kind == Kind.Link);
+            Response done = Answer(ResponseType.None, null, 204);
+            if (request.method == Method.POST && target.Kind == Kind.Set && target.Source == null)
+            {
+                string id = request.body != null ? CreateMedia(request, target.Set)
+                    : request.payload is ModifiedEntityTypeInstance entity ? Create(entity, target.Set, tag)
+                    : throw new EngineException(-10167, "The wrong type of payload was supplied for this request");
+                done = Answer(ResponseType.EntityType, new EntityTypeResult { set = target.Set, instance = Instance(id, target.Set, false, new NavigationProperty[0]) }, 201);
+                done.headers["Location"] = Root + id;
+                done.headers["ETag"] = (string)Entities[id]["__etag"];
+            }
+            else if (link && (request.method == Method.POST || request.method == Method.PUT))
+            {
+                string other = Bound((string)request.payload, target.Set);
+                if (request.method == Method.PUT)
+                    foreach (JsonNode old in Linked(target.Source, target.SourceSet, target.Navigation))
+                        RemoveLink(old, RequestType.UpdateRef, tag);
+                Link(target.Source, target.SourceSet, target.Navigation, other, tag, request.method == Method.PUT ? RequestType.UpdateRef : RequestType.CreateRef);
+            }
+            else if (request.method == Method.DELETE && (target.Kind == Kind.Links || target.Kind == Kind.Link))
+            {
+                List<JsonNode> links = Linked(target.Source, target.SourceSet, target.Navigation)
+                    .Where(l => target.Kind == Kind.Links || (string)l[Other(l, target.Source)] == target.Id).ToList();
+                if (links.Count == 0)
+                    throw new EngineException(-10193, "The delete link request failed because no link exists between the provided entities.");
+                foreach (JsonNode old in links)
+                    RemoveLink(old, RequestType.DeleteRef, tag);
+            }
+            else if (request.method == Method.PUT && (target.Kind == Kind.Media || (target.Kind == Kind.Entity && request.body != null)))
+            {
+                JsonObject record = Match(request, target.Id);
+                if (!target.Set.EntityTypeProperty.MediaEntity)
+                    throw new EngineException(-10221, "The provided URL is not valid for modifying a media stream.");
+                SetMedia(record, request);
+                JsonObject item = Enqueue("PUT", target.Id + "/$value", null, RequestType.StreamUpdate, tag, target.Id);
+                item["media"] = (string)record["__media"];
+                item["contentType"] = (string)record["__contentType"];
+                done.headers["ETag"] = (string)record["__etag"];
+            }
+            else if ((request.method == Method.PUT || request.method == Method.PATCH) && target.Kind == Kind.Entity && request.payload is ModifiedEntityTypeInstance entity)
+                done.headers["ETag"] = Update(Match(request, target.Id), target, entity, request.method == Method.PATCH, tag);
+            else if (request.method == Method.DELETE && target.Kind == Kind.Entity)
+            {
+                JsonObject record = Match(request, target.Id);
+                List<JsonNode> links = Links.Where(l => (string)l["e1"] == target.Id || (string)l["e2"] == target.Id).ToList();
+                foreach (JsonNode old in links)
+                    Links.Remove(old);
+                Entities.Remove(target.Id);
+                Enqueue("DELETE", target.Id, null, RequestType.Delete, tag, target.Id)["restore"] =
+                    new JsonObject { ["record"] = record, ["links"] = new JsonArray(links.ToArray()) };
+            }
+            else
+                throw new EngineException(-10166, "Invalid resource path for a " + request.method + " request");
+            return done;
         }
 
+        /// <summary>The entity's record, when the request's If-Match (if any) matches its etag.</summary>
+        private JsonObject Match(RequestSingle request, string id)
+        {
+            JsonObject record = Entities[id].AsObject();
+            string match = request.Header("If-Match");
+            if (match != null && match != "*" && match != (string)record["__etag"])
+                throw new EngineException(-10128, "The request on an entity failed because its etag did not match the request's conditions.", 412);
+            return record;
+        }
+
+        private static string NewEtag()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
+
+        private string Create(ModifiedEntityTypeInstance entity, EntitySet set, string tag)
+        {
+            EntityType type = set.EntityTypeProperty;
+            if (entity.GetEntityType() != type)
+                throw new EngineException(-10119, "The modify entity request failed because the provided entity was not the right type for the entity set");
+            JsonObject record = Write(new JsonObject { ["__set"] = set.Name }, entity, type);
+            if (type.Keys.Any(k => record[k.Name] == null))
+                throw new EngineException(-10105, "An error occurred while generating a local entity id value.");
+            string id = KeyId(set, k => record[k.Name]);
+            if (Entities.ContainsKey(id))
+                throw new EngineException(-10103, "An error occurred while executing a modification request.  Reason: " + id + " already exists");
+            record["__etag"] = NewEtag();
+            record["__local"] = true;
+            Entities[id] = record;
+            Relate(id, set, entity, tag, null);
+            Enqueue("POST", set.Name, Upload(id), RequestType.Create, tag, id);
+            return id;
+        }
+
+        /// <summary>Applies an update (or a merge) to the record; returns the new etag.</summary>
+        private string Update(JsonObject record, Target target, ModifiedEntityTypeInstance entity, bool merge, string tag)
+        {
+            EntityType type = target.Set.EntityTypeProperty;
+            JsonObject changes = Write(new JsonObject(), entity, type);
+            foreach (Property key in type.Keys)
+                changes.Remove(key.Name);
+            if (!merge)
+                foreach (string name in type.GetProperties().Where(p => !p.IsKeyProperty).Select(p => p.Name).Concat(type.GetComplexTypeProperties().Select(p => p.Name)))
+                    if (!changes.ContainsKey(name))
+                        changes[name] = null;
+            foreach (var change in changes)
+                record[change.Key] = change.Value?.DeepClone();
+            record["__etag"] = NewEtag();
+            record["__local"] = true;
+            Relate(target.Id, target.Set, entity, tag, RequestType.CreateRef);
+            Enqueue(merge ? "PATCH" : "PUT", target.Id, changes, merge ? RequestType.Patch : RequestType.Update, tag, target.Id);
+            return (string)record["__etag"];
+        }
+
+        /// <summary>Creates the deep inserts of an entity and links them, and links its bindings.</summary>
+        private void Relate(string id, EntitySet set, ModifiedEntityTypeInstance entity, string tag, RequestType? queue)
+        {
+            foreach (var deep in entity.deepEntities)
+                Link(id, set, deep.Nav, Create(deep.Entity, TargetSet(set, deep.Nav), tag), tag, queue);
+            foreach (var binding in entity.bindings)
+                Link(id, set, binding.Nav, Bound(binding.Path, TargetSet(set, binding.Nav)), tag, queue);
+        }
+
+        /// <summary>The id of the existing entity of the set that a link or binding points to.</summary>
+        private string Bound(string path, EntitySet set)
+        {
+            Target bound = null;
+            try
+            {
+                bound = Resolve(path, true);
+            }
+            catch (EngineException)
+            {
+            }
+            if (bound == null || bound.Kind != Kind.Entity || bound.Id == null || bound.Set != set)
+                throw new EngineException(-10130, "The modify link request failed because the linked entity does not exist.");
+            return bound.Id;
+        }
+
+        /// <summary>Adds a local link; queues it when the entity's own request does not declare it.</summary>
+        private void Link(string a, EntitySet set, NavigationProperty navigation, string b, string tag, RequestType? queue)
+        {
+            JsonObject link = AddLink(a, set, navigation, b, true, tag);
+            if (queue != null)
+                Enqueue("POST", a + "/$links/" + navigation.Name, new JsonObject { ["uri"] = b }, queue.Value, tag, a)["link"] = link.DeepClone();
+        }
+
+        /// <summary>What the server gets for an entity: its record with its id and the links it declares.</summary>
+        private JsonObject Upload(string id)
+        {
+            JsonObject body = Entities[id].DeepClone().AsObject();
+            foreach (string flag in new[] { "__set", "__etag", "__local", "__error", "__deleteError" })
+                body.Remove(flag);
+            body["__id"] = id;
+            JsonObject links = new JsonObject();
+            foreach (var declared in Links.Where(l => (string)l["src"] == id).GroupBy(l => (string)l["nav"]))
+                links[declared.Key] = new JsonArray(declared.Select(l => (JsonNode)(string)l[Other(l, id)]).ToArray());
+            body["__links"] = links;
+            return body;
+        }
+
+        /// <summary>A media entity with a generated key and the bytes of the request.</summary>
+        private string CreateMedia(RequestSingle request, EntitySet set)
+        {
+            EntityType type = set.EntityTypeProperty;
+            if (!type.MediaEntity)
+                throw new EngineException(-10221, "The provided URL is not valid for modifying a media stream.");
+            JsonObject record = new JsonObject { ["__set"] = set.Name };
+            List<JsonObject> members = Entities.Where(e => (string)e.Value["__set"] == set.Name).Select(e => e.Value.AsObject()).ToList();
+            foreach (Property key in type.Keys)
+                record[key.Name] = key.Type == EdmType.Guid || key.Type == EdmType.String ? Guid.NewGuid().ToString()
+                    : (JsonNode)(members.Select(m => m[key.Name].Deserialize<long>()).DefaultIfEmpty(0).Max() + 1);
+            string id = KeyId(set, k => record[k.Name]);
+            SetMedia(record, request);
+            Entities[id] = record;
+            Enqueue("POST", set.Name, Upload(id), RequestType.StreamCreate, request.CustomTag, id);
+            return id;
+        }
+
+        private static void SetMedia(JsonObject record, RequestSingle request)
+        {
+            record["__contentType"] = request.Header("Content-Type");
+            record["__media"] = Convert.ToBase64String(request.body.ToArray());
+            record["__etag"] = NewEtag();
+            record["__local"] = true;
+        }
+
+        /// <summary>
+        /// Query operations and change sets run in order. A write outside a change set, a read or a
+        /// media write inside one, or an empty batch or change set fails the whole batch.
+        /// </summary>
         public ResponseBatch ExecuteRequest(RequestBatch request)
         {
-            throw new NotImplementedException();
+            ResponseBatch response = new ResponseBatch { StatusCode = 202 };
+            Error error = new Error();
+            if (EngineException.Fill(error, () =>
+            {
+                lock (sync)
+                    CheckOpen();
+                if (request.items.Count == 0)
+                    throw new EngineException(-10169, "The batch request failed because it does not contain any query operations or changesets.");
+                foreach (object item in request.items)
+                {
+                    if (item is RequestSingle single && single.method != Method.GET)
+                        throw new EngineException(-10168, "The batch request failed because a non-read request was found outside of a changeset.");
+                    if (item is ChangeSet changeSet && changeSet.operations.Count == 0)
+                        throw new EngineException(-10170, "The batch request failed because it contains an empty change set.");
+                    if (item is ChangeSet reads && reads.operations.Any(o => o.method == Method.GET))
+                        throw new EngineException(-10181, "The batch request failed because it contains a read request within a changeset.");
+                    if (item is ChangeSet media && media.operations.Any(o => o.body != null))
+                        throw new EngineException(-10246, "Modifying a media stream in a batch request is not supported.");
+                }
+            }))
+            {
+                response.error = error;
+                return response;
+            }
+            foreach (object item in request.items)
+                response.items.Add(item is RequestSingle single ? new ResponseBatchItem { response = ExecuteRequest(single) }
+                    : new ResponseBatchItem { changeSet = new ChangesetResponse { Responses = ((ChangeSet)item).operations.Select(o => ExecuteRequest(o)).ToList() } });
+            return response;
         }
 
         public EntityType GetEntityTypeByName(string name, Error error)
