@@ -17,8 +17,13 @@ namespace Tests
 
             var page = await Read<ODataEntitySet>(store, "Customers?$expand=Orders&$inlinecount=allpages");
             Assert.Equal(3, page.InlineCount);
+            Assert.Equal("Customers", page.Name);
             Assert.Equal(new[] { "Customers(1)", "Customers(2)" }, page.Select(c => c.ResourcePath));
-            var orders = (ODataEntitySet)page[0].GetNavigationProperty("Orders").NavigationContent;
+            var expanded = (ODataNavigationProperty)page[0].GetNavigationProperty("Orders");
+            Assert.True(expanded.IsExpanded);
+            Assert.Equal(NavigationPropertyType.Collection, expanded.NavigationType);
+            Assert.Equal("Customers(1)/$links/Orders", expanded.AssociationResourcePath);
+            var orders = (ODataEntitySet)expanded.NavigationContent;
             Assert.Equal(new[] { "Orders(10)", "Orders(11)" }, orders.Select(o => o.ResourcePath));
             var rest = await Read<ODataEntitySet>(store, page.NextLink);
             Assert.Equal(new[] { "Customers(3)" }, rest.Select(c => c.ResourcePath));
@@ -73,6 +78,9 @@ namespace Tests
             Assert.Equal(new[] { "Orders(10)", "Orders(11)" }, orders.Select(o => o.ResourcePath));
             var customer = await Read<ODataEntity>(store, "http://127.0.0.1:" + Port + "/Orders(12)/Customer");
             Assert.Equal("Grace Hopper", customer.Properties["Name"].Value);
+            var association = (ODataNavigationProperty)customer.GetNavigationProperty("Orders");
+            Assert.Equal(NavigationPropertyType.Association, association.NavigationType);
+            Assert.Equal("Customers(2)/Orders", association.NavigationContent);
             var links = await Read<ODataLinkList>(store, "Customers(1)/$links/Orders");
             Assert.Equal(new[] { "Orders(10)", "Orders(11)" }, links.Select(l => l.ResourcePath));
             Assert.Equal("Customers(2)", (await Read<ODataLink>(store, "Orders(12)/$links/Customer")).ResourcePath);

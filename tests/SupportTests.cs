@@ -77,6 +77,9 @@ namespace Tests
             {
                 Assert.True(request.Ended);
                 Assert.Equal("POST /MobiLink/ServletAsync HTTP/1.1", request.RequestLine);
+                Assert.InRange(request.Duration, 0UL, 60000UL);
+                Assert.Equal(1UL, request.ByteCountSent);
+                Assert.Equal(1UL, request.ByteCountReceived);
                 Assert.Equal(request.PassportHttpHeader, request.RequestHeaders["SAP-PASSPORT"]);
                 Assert.Equal(request.CorrelationIdHttpHeader, request.RequestHeaders["X-CorrelationID"]);
             }

@@ -124,6 +124,10 @@ namespace Tests
             var created = await Execute(store.ScheduleRequest(new ODataRequestParametersSingle("Photos", RequestMode.Create, upload)));
             var photo = (ODataEntity)created.Payload;
             Assert.Equal("Photos(3)", photo.ResourcePath);
+            Assert.Equal(new Uri("http://127.0.0.1:" + Port + "/Photos(3)/$value"), photo.MediaReadLink);
+            Assert.Equal(photo.MediaReadLink, photo.MediaEditLink);
+            Assert.Equal("text/plain", photo.MediaContentType);
+            Assert.Equal(photo.Etag, photo.MediaEtag);
 
             byte[] bytes = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
             upload = new ODataUploadMediaResource(new MemoryStream(bytes), "application/octet-stream");
@@ -133,6 +137,7 @@ namespace Tests
             media.Stream.CopyTo(read);
             Assert.Equal(bytes, read.ToArray());
             Assert.Equal("application/octet-stream", media.ContentType);
+            Assert.Equal(5000, media.ContentLength);
 
             upload = new ODataUploadMediaResource(new MemoryStream(bytes), null);
             var error = (ODataError)(await Execute(store.ScheduleRequest(new ODataRequestParametersSingle("Photos", RequestMode.Create, upload)))).Payload;

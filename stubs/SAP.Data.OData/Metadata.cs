@@ -44,25 +44,22 @@ namespace SAP.Data.OData.Metadata
 
     public interface IODataMetaProperty
     {
-        string Name { get; }
         EdmType Type { get; }
         string TypeName { get; }
         bool IsKey { get; }
     }
 
-    /// <summary>Facets and annotations are accepted and not kept.</summary>
+    /// <summary>The name (its key in the type), facets and annotations are accepted and not kept.</summary>
     public class ODataMetaProperty : IODataMetaProperty
     {
         public ODataMetaProperty(string name, EdmType type, string typeName, bool isKey,
             IReadOnlyDictionary<string, string> facets, IReadOnlyDictionary<string, string> annotations)
         {
-            Name = name;
             Type = type;
             TypeName = typeName;
             IsKey = isKey;
         }
 
-        public string Name { get; }
         public EdmType Type { get; }
         public string TypeName { get; }
         public bool IsKey { get; }
@@ -70,40 +67,36 @@ namespace SAP.Data.OData.Metadata
 
     public interface IODataMetaNavigationProperty
     {
-        string Name { get; }
         string TypeName { get; }
         bool IsCollection { get; }
     }
 
+    /// <summary>The name (its key in the type) is accepted and not kept.</summary>
     public class ODataMetaNavigationProperty : IODataMetaNavigationProperty
     {
         public ODataMetaNavigationProperty(string name, string typeName, bool isCollection)
         {
-            Name = name;
             TypeName = typeName;
             IsCollection = isCollection;
         }
 
-        public string Name { get; }
         public string TypeName { get; }
         public bool IsCollection { get; }
     }
 
     public interface IODataMetaComplexType
     {
-        string Name { get; }
         IReadOnlyDictionary<string, IODataMetaProperty> Properties { get; }
     }
 
+    /// <summary>The name (its key in the metadata) is accepted and not kept.</summary>
     public class ODataMetaComplexType : IODataMetaComplexType
     {
         public ODataMetaComplexType(string name, Dictionary<string, IODataMetaProperty> properties)
         {
-            Name = name;
             Properties = properties;
         }
 
-        public string Name { get; }
         public IReadOnlyDictionary<string, IODataMetaProperty> Properties { get; }
     }
 
@@ -131,40 +124,34 @@ namespace SAP.Data.OData.Metadata
 
     public interface IODataMetaEntitySet
     {
-        string Name { get; }
         string EntityTypeName { get; }
     }
 
-    /// <summary>Annotations are accepted and not kept.</summary>
+    /// <summary>The name (its key in the container) and annotations are accepted and not kept.</summary>
     public class ODataMetaEntitySet : IODataMetaEntitySet
     {
         public ODataMetaEntitySet(string name, string entityTypeName, IReadOnlyDictionary<string, string> annotations)
         {
-            Name = name;
             EntityTypeName = entityTypeName;
         }
 
-        public string Name { get; }
         public string EntityTypeName { get; }
     }
 
     public interface IODataMetaEntityContainer
     {
-        string Name { get; }
         IReadOnlyDictionary<string, IODataMetaEntitySet> EntitySets { get; }
     }
 
-    /// <summary>Association sets and function imports are accepted and not kept.</summary>
+    /// <summary>The name (its key in the metadata), association sets and function imports are accepted and not kept.</summary>
     public class ODataMetaEntityContainer : IODataMetaEntityContainer
     {
         public ODataMetaEntityContainer(string name, Dictionary<string, IODataMetaEntitySet> entitySets,
             IReadOnlyDictionary<string, object> associationSets, IReadOnlyDictionary<string, object> functionImports)
         {
-            Name = name;
             EntitySets = entitySets;
         }
 
-        public string Name { get; }
         public IReadOnlyDictionary<string, IODataMetaEntitySet> EntitySets { get; }
     }
 }

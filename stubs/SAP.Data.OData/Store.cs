@@ -39,7 +39,7 @@ namespace SAP.Data.OData.Store
         public string ResourcePath { get; }
         public IODataPayload Payload { get; }
         public IDictionary<string, string> CustomHeaders { get; } = new Dictionary<string, string>();
-        public string ContentId { get; set; }
+        public string ContentId { get; }
         public string Etag { get; set; }
         public string CustomTag { get; set; }
     }
@@ -108,40 +108,30 @@ namespace SAP.Data.OData.Store
 
     public class ODataResponseBatch : IODataResponse
     {
+        /// <summary>The error is accepted and not kept.</summary>
         public ODataResponseBatch(List<IODataResponseBatchItem> responses, Dictionary<string, IEnumerable<string>> headers,
             string customTag, ODataError error)
         {
             Responses = responses;
             Headers = headers;
             CustomTag = customTag;
-            Error = error;
         }
 
         public IReadOnlyList<IODataResponseBatchItem> Responses { get; }
         public IReadOnlyDictionary<string, IEnumerable<string>> Headers { get; }
         public string CustomTag { get; }
-        public ODataError Error { get; }
     }
 
     public interface IODataRequestExecution
     {
-        void Cancel();
         IODataRequestParameters RequestParameters { get; }
         Task<IODataResponse> Response { get; }
-        Task<IODataResponse> CacheResponse { get; }
-        string UniqueId { get; }
         TaskStatus Status { get; }
-        bool IsPassive { get; }
-        bool IsPayloadUpdated { get; }
     }
 
     public interface IODataMediaRequestExecution
     {
-        void CancelExecution();
-        Uri Url { get; }
         Task<IODataDownloadMediaResource> Response { get; }
-        string UniqueId { get; }
-        TaskStatus Status { get; }
     }
 
     /// <summary>What any store offers: metadata, scheduled requests and entity allocation.</summary>

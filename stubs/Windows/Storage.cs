@@ -44,17 +44,14 @@ namespace Windows.Storage
             string path = System.IO.Path.Combine(Path, name);
             if (!File.Exists(path))
                 throw new FileNotFoundException(path);
-            return Task.FromResult(new StorageFile(path));
+            return Task.FromResult(new StorageFile());
         }
     }
 
     public class StorageFile
     {
-        internal StorageFile(string path)
+        internal StorageFile()
         {
-            Path = path;
         }
-
-        public string Path { get; }
     }
 }

@@ -44,7 +44,6 @@ namespace lodatawinrt
                     List<XElement> ends = Children(e, "End").ToList();
                     associations[ns.Name + "." + Attr(e, "Name")] = new Association
                     {
-                        Name = Attr(e, "Name"),
                         End1Role = Attr(ends[0], "Role"), End2Role = Attr(ends[1], "Role"),
                         End1EntityType = (EntityType)types[Attr(ends[0], "Type")],
                         End2EntityType = (EntityType)types[Attr(ends[1], "Type")],
@@ -205,7 +204,6 @@ namespace lodatawinrt
     {
         internal string End1Role, End2Role;
 
-        public string Name { get; internal set; }
         public EntityType End1EntityType { get; internal set; }
         public EntityType End2EntityType { get; internal set; }
         public Multiplicity End1Multiplicity { get; internal set; }
@@ -220,8 +218,8 @@ namespace lodatawinrt
 
     public class AssociationSet
     {
-        public string Name { get; internal set; }
-        public Association Association { get; internal set; }
+        internal string Name;
+        internal Association Association;
         public EntitySet End1EntitySet { get; internal set; }
         public EntitySet End2EntitySet { get; internal set; }
     }
