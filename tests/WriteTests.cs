@@ -104,7 +104,9 @@ namespace Tests
 
             var created = new ODataRequestParametersSingle("Customers(3)/$links/Orders", RequestMode.Create, new ODataLink("Orders(13)"));
             Assert.Equal("204", Code(await Execute(store.ScheduleRequest(created))));
-            Assert.Equal("Customers(3)", (await Read<ODataLink>(store, "Orders(13)/$links/Customer")).ResourcePath);
+            var link = await Read<ODataLink>(store, "Orders(13)/$links/Customer");
+            Assert.Equal("Customers(3)", link.ResourcePath);
+            Assert.Equal("yes", link.GetAnnotation(OFFLINE, "islocal"));
 
             var replaced = new ODataRequestParametersSingle("Orders(10)/$links/Customer", RequestMode.Update, new ODataLink("Customers(2)"));
             Assert.Equal("204", Code(await Execute(store.ScheduleRequest(replaced))));
