@@ -210,7 +210,6 @@ namespace SAP.Data.OData
 
     public interface IODataLink : IODataPayload
     {
-        string ResourcePath { get; }
     }
 
     /// <summary>A link to the entity at a resource path; it has no annotations.</summary>
