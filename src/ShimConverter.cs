@@ -378,7 +378,7 @@ namespace SAP.Data.OData.Offline.Store
         nfStr = string.Format("{0}P0Y0M{1}DT{2}H{3}M{4}{5}S",
           timeSpan.Ticks < 0 ? "-" : "",
           duration.Days, duration.Hours, duration.Minutes, duration.Seconds,
-          duration.Milliseconds != 0 ? "." + duration.Milliseconds : "");
+          duration.Milliseconds != 0 ? "." + duration.Milliseconds.ToString("D3") : "");
         tgtPropVal = Value.CreateStringValue(allocator, nfStr);            
         break;
       case EdmType.DateTimeOffset:
@@ -950,11 +950,11 @@ namespace SAP.Data.OData.Offline.Store
                         case '.':
                         case 'S':
                             // For "11.387S", the "." stores 11 as seconds and sets hasMinSec. Then
-                            // "S" stores 387 as milliseconds. The digits are taken literally, so
-                            // ".5S" gives 5 ms.
+                            // "S" stores 387 as milliseconds. The digits are a fraction of a second,
+                            // so ".5S" gives 500 ms and digits past the third are dropped.
                             if (hasMinSec)
                             {
-                                milliseconds = (int.Parse(stringBuilder.ToString()) * n);
+                                milliseconds = (int.Parse((stringBuilder.ToString() + "00").Substring(0, 3)) * n);
                             }
                             else
                             {

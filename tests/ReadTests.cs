@@ -60,6 +60,7 @@ namespace Tests
             var store = await Open();
 
             Assert.Equal(new TimeSpan(0, 0, 50, 11, 387), (await Read<ODataProperty>(store, "Orders(12)/DeliveryWindow")).Value);
+            Assert.Equal(new TimeSpan(1, 2, 0, 0, 500), (await Read<ODataProperty>(store, "Orders(11)/DeliveryWindow")).Value);
             var address = (ODataPropertyMap)(await Read<ODataProperty>(store, "Customers(2)/Address")).Value;
             Assert.Equal("Arlington", address["City"].Value);
             Assert.Null(address["Street"].Value);

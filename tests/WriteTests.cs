@@ -29,7 +29,7 @@ namespace Tests
             {
                 77, false, (byte)255, (sbyte)-128, (short)-2, long.MaxValue, 0.1f, Math.PI, 79228162514264337593543950335m, "it's",
                 Guid.NewGuid(), new DateTime(2025, 1, 2, 3, 4, 5, 678, DateTimeKind.Utc), new DateTimeOffset(2025, 6, 7, 8, 9, 10, 11, TimeSpan.FromHours(-7)),
-                new byte[] { 0, 10, 255 }, -new TimeSpan(1, 2, 3, 4, 500)
+                new byte[] { 0, 10, 255 }, -new TimeSpan(1, 2, 3, 4, 5)
             };
             var names = order.Properties.Select(p => p.Name).ToArray();
             for (int i = 0; i < values.Length; i++)
@@ -41,6 +41,7 @@ namespace Tests
             for (int i = 0; i < values.Length; i++)
                 Assert.Equal(values[i], back.Properties[names[i]].Value);
             Assert.Equal("yes", back.GetAnnotation(OFFLINE, "islocal"));
+            Assert.Equal("-P0Y0M1DT2H3M4.005S", (await Read<ODataRawValue>(store, "Orders(77)/DeliveryWindow/$value")).Value);
 
             var wrong = Order(store, 78);
             wrong.Properties["Id"].Value = 78L;
