@@ -1299,7 +1299,7 @@ namespace SAP.Data.OData.Offline.Store
             codeMap.Add(MessageCodeEnum.FLUSHING_QUEUED_REQUESTS,
                 new MessageCode(5015, 0,
                 0, "[" + 5015 +
-                "] Flushed the request queue."));
+                "] Flushing the request queue."));
 
             codeMap.Add(MessageCodeEnum.FINISHED_FLUSH,
                 new MessageCode(5016, 0,

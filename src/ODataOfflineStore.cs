@@ -85,7 +85,7 @@ namespace SAP.Data.OData.Offline.Store
             internal set
             {
                 metadata = value;
-                NotifyPropertyChanged("MetaData");
+                NotifyPropertyChanged("Metadata");
             }
         }
 
@@ -451,18 +451,23 @@ namespace SAP.Data.OData.Offline.Store
 
                 try {
                     // Metadata is read from the local store through the normal request path. An
-                    // error response throws, and the finally closes the response on every path.
+                    // error response throws, and the finally closes the response on every path. A
+                    // failure here or in the conversion closes the natively opened store, as a
+                    // failed open does, so that a retried open starts afresh.
                     request.Init("/$metadata", Method.GET);
                     response = store.ExecuteRequest(request);
                     if (response.GetResponseType() == ResponseType.Error)
                         throw ODataOfflineException.CreateWithError(response.GetError());
                     metadata = response.MetadataDocument;
+                    this.metadata = ShimConverter.ConvertToShimMetadata(store.GetEdm(),
+                        metadata);               
+                } catch {
+                    store.Close(null);
+                    throw;
                 } finally {
                     if (response != null)
                         response.Close();
                 }
-                this.metadata = ShimConverter.ConvertToShimMetadata(store.GetEdm(),
-                    metadata);               
 
                 // The store counts as open only after the metadata has been read and converted. A
                 // failure above leaves open false.

@@ -1154,7 +1154,7 @@ namespace SAP.Data.OData.Offline.Store
 			case EdmType.Guid:
 				return "Edm.Guid";
 			case EdmType.DateTime:
-				return "Edm.Date";
+				return "Edm.DateTime";
 			case EdmType.DateTimeOffset:
 				return "Edm.DateTimeOffset";
 			case EdmType.Binary:
