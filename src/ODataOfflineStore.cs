@@ -871,14 +871,14 @@ namespace SAP.Data.OData.Offline.Store
 
             //ContentId -> Header
             if (srcRequest.ContentId != null)
-                tgtRequest.SetHeader("Content-ID", srcRequest.ContentId, null);
+                tgtRequest.SetHeader(HeaderName.CONTENT_ID, srcRequest.ContentId, null);
 
             //CustomTag -> Request
             if (srcRequest.CustomTag != null)
                 tgtRequest.CustomTag = srcRequest.CustomTag;
 
             if (srcRequest.Etag != null)
-                tgtRequest.SetHeader("If-Match", srcRequest.Etag, null);
+                tgtRequest.SetHeader(HeaderName.IF_MATCH, srcRequest.Etag, null);
         }
 
         /// <summary>

@@ -177,7 +177,7 @@ namespace SAP.Data.OData.Offline.Store
 
 			resource = srcRequest.ResourcePath;
 			tgtRequest.Init(resource, method);
-			tgtRequest.SetHeader("Content-Type", srcStream.ContentType, null);
+			tgtRequest.SetHeader(HeaderName.CONTENT_TYPE, srcStream.ContentType, null);
 			if (srcRequest.Mode != RequestMode.Delete) {
 				tgtStream = store.CreateStreamWriter(tgtRequest, err);
 				if (!err.IsOK()) {
@@ -215,11 +215,11 @@ namespace SAP.Data.OData.Offline.Store
 				customTag = srcResponse.CustomTag;
 			}
 
-			if (srcResponse.GetHeader("ETag") != null) {
-				etag = srcResponse.GetHeader("ETag");
+			if (srcResponse.GetHeader(HeaderName.ETAG) != null) {
+				etag = srcResponse.GetHeader(HeaderName.ETAG);
 			}
-			if (srcResponse.GetHeader("Location") != null) {
-				location = srcResponse.GetHeader("Location");
+			if (srcResponse.GetHeader(HeaderName.LOCATION) != null) {
+				location = srcResponse.GetHeader(HeaderName.LOCATION);
 			}
 
 			entityContainer = srcResponse.GetEdm().DefaultEntityContainer;
@@ -351,11 +351,11 @@ namespace SAP.Data.OData.Offline.Store
 				throw ODataOfflineException.CreateWithCode(MessageCodeEnum.WRONG_METHOD_FOR_STREAM_READ, new object[] {});
 			}
 
-			if (srcResponse.GetHeader("Content-Type") != null) {
-				contentType = srcResponse.GetHeader("Content-Type");
+			if (srcResponse.GetHeader(HeaderName.CONTENT_TYPE) != null) {
+				contentType = srcResponse.GetHeader(HeaderName.CONTENT_TYPE);
 			}
-			if (srcResponse.GetHeader("Content-Length") != null) {
-				contentLength = long.Parse(srcResponse.GetHeader("Content-Length"));
+			if (srcResponse.GetHeader(HeaderName.CONTENT_LENGTH) != null) {
+				contentLength = long.Parse(srcResponse.GetHeader(HeaderName.CONTENT_LENGTH));
 			}
 			MediaStream ms = new MediaStream(srcResponse.GetStreamResult(), srcResponse);
 			tgtDownload = new ODataDownloadMediaResource(ms, contentType, contentLength);
