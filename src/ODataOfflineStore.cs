@@ -621,7 +621,7 @@ namespace SAP.Data.OData.Offline.Store
         internal IODataDownloadMediaResource ExecuteReadStreamResult(Uri url)
         {
             IODataDownloadMediaResource responseResult = null;
-            Response metadataResponse = null;
+            Response nativeResponse = null;
             ODataRequestParametersSingle request = null;
 
             if (closed)
@@ -631,36 +631,36 @@ namespace SAP.Data.OData.Offline.Store
 
             // The request object is disposed at the end of this block, but the response is not. On
             // success the returned stream result owns it.
-            using (var metadataRequest = new RequestSingle())
+            using (var nativeRequest = new RequestSingle())
             {
                 request = new ODataRequestParametersSingle(url.ToString(), RequestMode.Read);
                 try
                 {
-                    PrepareRequestSingle(request, metadataRequest);
-                    metadataResponse = store.ExecuteRequest(metadataRequest);
+                    PrepareRequestSingle(request, nativeRequest);
+                    nativeResponse = store.ExecuteRequest(nativeRequest);
 
-                    if (metadataResponse.GetResponseType() == ResponseType.Error)
-                        throw ODataOfflineException.CreateWithError(metadataResponse.GetError());
+                    if (nativeResponse.GetResponseType() == ResponseType.Error)
+                        throw ODataOfflineException.CreateWithError(nativeResponse.GetError());
 
-                    if (metadataResponse.GetResponseType() != ResponseType.Stream)
+                    if (nativeResponse.GetResponseType() != ResponseType.Stream)
                         throw ODataOfflineException.CreateWithCode(MessageCodeEnum.WRONG_METHOD_FOR_STREAM_READ);
 
-                    responseResult = RequestConverter.ConvertStreamResponse(metadataResponse);
+                    responseResult = RequestConverter.ConvertStreamResponse(nativeResponse);
                 }
                 finally
                 {
                     // The response stays open only when a stream result was actually built from
                     // it, because that result reads from it. Every other path, including the
                     // throws above, closes it here.
-                    if (metadataResponse != null && metadataResponse.GetResponseType() == ResponseType.Stream
+                    if (nativeResponse != null && nativeResponse.GetResponseType() == ResponseType.Stream
                             && responseResult != null)
                     {
                         //Don't close the response, we need to keep it valid for the stream result.
                     }
                     else
                     {
-                        if (metadataResponse != null)
-                            metadataResponse.Close();
+                        if (nativeResponse != null)
+                            nativeResponse.Close();
                     }
                 }
             }
@@ -670,26 +670,26 @@ namespace SAP.Data.OData.Offline.Store
         // Sends a request and converts the response back to the shim response
         private IODataResponse ExecuteRequestSingle(IODataRequestParametersSingle request)
         {
-            Response metadataResponse = null;
+            Response nativeResponse = null;
             IODataResponse responseResult = null;
 
-            using (RequestSingle metadataRequest = new RequestSingle())
+            using (RequestSingle nativeRequest = new RequestSingle())
             {
                 try
                 {
-                    PrepareRequestSingle(request, metadataRequest);
-                    metadataResponse = store.ExecuteRequest(metadataRequest);
-                    if (metadataResponse.GetResponseType() == ResponseType.Error)
+                    PrepareRequestSingle(request, nativeRequest);
+                    nativeResponse = store.ExecuteRequest(nativeRequest);
+                    if (nativeResponse.GetResponseType() == ResponseType.Error)
                     {
-                        Logger.Log(LogLevel.ERROR, metadataResponse.GetError().GetReason());
+                        Logger.Log(LogLevel.ERROR, nativeResponse.GetError().GetReason());
                     }
-                    responseResult = RequestConverter.ConvertResponse(metadataResponse, metadata, store.GetServiceRoot());
+                    responseResult = RequestConverter.ConvertResponse(nativeResponse, metadata, store.GetServiceRoot());
                 }
                 finally
                 {
-                    if (metadataResponse != null)
+                    if (nativeResponse != null)
                     {   
-                         metadataResponse.Close();
+                         nativeResponse.Close();
                     }
                 }
             }
