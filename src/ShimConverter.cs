@@ -170,7 +170,7 @@ namespace SAP.Data.OData.Offline.Store
 		// Fills a store instance (entity or complex) from a shim property map. Complex properties
 		// are filled before simple ones. Properties absent from the map are left untouched on the
 		// target.
-		string simpleTypePropName = null;
+		string propName = null;
 		ComplexTypeInstance nestedComplexTypeInst = null;
 
 		// First handle Complex Type properties
@@ -179,15 +179,15 @@ namespace SAP.Data.OData.Offline.Store
 			// The instance is created before the presence check, so an absent property still
 			// allocates one from the arena but never attaches it.
 			nestedComplexTypeInst = new ComplexTypeInstance(complexTypeProp.GetComplexType(), allocator);
-			simpleTypePropName = complexTypeProp.Name;
+			propName = complexTypeProp.Name;
 
-			IODataProperty simpleTypeProp = srcEntity[simpleTypePropName];
-			if (simpleTypeProp == null)
+			IODataProperty srcComplexProp = srcEntity[propName];
+			if (srcComplexProp == null)
 				continue;
 
 			// An explicit null value marks the complex instance as null. This differs from an
 			// absent key, which leaves the target property unset.
-			if (simpleTypeProp.Value == null)
+			if (srcComplexProp.Value == null)
 			{
 				nestedComplexTypeInst.SetNull(true);
 				tgtEntity.SetComplexProperty(complexTypeProp, nestedComplexTypeInst);
@@ -196,7 +196,7 @@ namespace SAP.Data.OData.Offline.Store
 			{
 				// The cast requires the value of a complex property to be a concrete
 				// ODataPropertyMap. Any other non-null value throws InvalidCastException.
-				FillLODataEntity(nestedComplexTypeInst, complexTypeProp.GetComplexType(), (ODataPropertyMap)simpleTypeProp.Value, allocator);
+				FillLODataEntity(nestedComplexTypeInst, complexTypeProp.GetComplexType(), (ODataPropertyMap)srcComplexProp.Value, allocator);
 
 				// Use recursion to populate the complexProperty instance
 				tgtEntity.SetComplexProperty(complexTypeProp, nestedComplexTypeInst);
@@ -204,11 +204,11 @@ namespace SAP.Data.OData.Offline.Store
 		}
 
 		// Second handle Simple Type properties
-		foreach (Property complexTypeSimpleProp in tgtType.GetProperties())
+		foreach (Property simpleProp in tgtType.GetProperties())
 		{
-			simpleTypePropName = complexTypeSimpleProp.Name;
-			IODataProperty simpleTypeProp = srcEntity[simpleTypePropName];
-			FillLODataEntity(tgtEntity, complexTypeSimpleProp, simpleTypeProp, allocator);
+			propName = simpleProp.Name;
+			IODataProperty simpleTypeProp = srcEntity[propName];
+			FillLODataEntity(tgtEntity, simpleProp, simpleTypeProp, allocator);
 		}
 	}
 
@@ -901,7 +901,7 @@ namespace SAP.Data.OData.Offline.Store
                 // parameter manually.
                 int n = 1;
                 StringBuilder stringBuilder = new StringBuilder();
-                bool sign = false;
+                bool inTimePart = false;
                 bool hasMinSec = false;
                 int totalDay = 0;
                 int hours = 0;
@@ -920,7 +920,7 @@ namespace SAP.Data.OData.Offline.Store
                         case 'P':
                             break;
                         case 'T':
-                            sign = true;
+                            inTimePart = true;
                             break;
                         case 'Y':
                             // Years count as 365 days and months (further down) as 30 days, so
@@ -937,7 +937,7 @@ namespace SAP.Data.OData.Offline.Store
                             stringBuilder.Clear();
                             break;
                         case 'M':
-                            if (sign)
+                            if (inTimePart)
                             {
                                 minutes = (int.Parse(stringBuilder.ToString()) * n);
                             }
