@@ -19,7 +19,7 @@ namespace SAP.Data.OData.Offline.Store
             // A new GUID per execution, so two downloads of the same URL still get different ids.
             this.uniqueId = Guid.NewGuid().ToString();
 
-            this.response = Task<IODataDownloadMediaResource>.Run(() =>
+            this.response = Task.Run(() =>
             {
                 return store.ExecuteReadStreamResult(url);
             });

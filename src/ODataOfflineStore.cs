@@ -189,7 +189,7 @@ namespace SAP.Data.OData.Offline.Store
             try
             {
                 var folder = await StorageFolder.GetFolderFromPathAsync(storeInfo.store_path);
-                StorageFile file = await folder.GetFileAsync(storeInfo.store_name + ".udb");
+                await folder.GetFileAsync(storeInfo.store_name + ".udb");
                 return true;
             }
             catch (Exception)

@@ -51,11 +51,7 @@ namespace SAP.Data.OData.Offline.Store
 		/// </summary>
 		public static void ConvertReadRequest(IODataRequestParametersSingle srcRequest, RequestSingle tgtRequest)
 		{
-			string resource = srcRequest.ResourcePath;
-			Method method;
-				
-			method = Method.GET;
-			tgtRequest.Init(resource, method);
+			tgtRequest.Init(srcRequest.ResourcePath, Method.GET);
 			if (srcRequest.CustomTag != null) {
 				tgtRequest.CustomTag = srcRequest.CustomTag;
 			}
@@ -275,8 +271,7 @@ namespace SAP.Data.OData.Offline.Store
 					break;
 				case ResponseType.ValueResult:
 					lodatawinrt.Value valueResult = srcResponse.GetValue();
-					string valueString = null;
-					valueString = ShimConverter.ConvertToShimRawValue(valueResult);
+					string valueString = ShimConverter.ConvertToShimRawValue(valueResult);
 					payloadType = ODataType.Value;
 					payload = new ODataRawValue(valueString);
 					break;

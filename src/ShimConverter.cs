@@ -328,7 +328,7 @@ namespace SAP.Data.OData.Offline.Store
       case EdmType.StringCI:
         // The store has no sbyte value, so the sbyte is widened to Int16.
         // ConvertToShimSimpleProperty narrows it back with an overflow check.
-        tgtPropVal = Value.CreateInt16Value(allocator, (short)((sbyte)srcProp.Value));           
+        tgtPropVal = Value.CreateInt16Value(allocator, (sbyte)srcProp.Value);           
         break;
       case EdmType.Byte:
         tgtPropVal = Value.CreateByteValue(allocator, ((byte)srcProp.Value));
@@ -987,7 +987,7 @@ namespace SAP.Data.OData.Offline.Store
                 DateTimeOffset dateTimeOffset;
                 // Parses the string written by FillLODataEntity. The result is written even when
                 // parsing fails, in which case it is default(DateTimeOffset).
-                bool success = DateTimeOffset.TryParse(srcPropValue.GetString(), out dateTimeOffset);
+                DateTimeOffset.TryParse(srcPropValue.GetString(), out dateTimeOffset);
                 tgtProp.Value = dateTimeOffset;
 				break;
 			case EdmType.Null:
