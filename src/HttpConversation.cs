@@ -62,10 +62,10 @@ namespace SAP.Data.OData.Offline.Store
                 {
                     sb.Append("custom_header=" + header.Key + ":" + header.Value + ";");
                 }
-                HttpBaseProtocolFilter mFilter = new HttpBaseProtocolFilter();
+                HttpBaseProtocolFilter filter = new HttpBaseProtocolFilter();
                 try
                 {
-                    HttpCookieCollection cookies = mFilter.CookieManager.GetCookies(u);
+                    HttpCookieCollection cookies = filter.CookieManager.GetCookies(u);
                     foreach (var cookie in cookies)
                     {
                         sb.Append("set_cookie=" + cookie.Name + "=" + encodeCookie(cookie.Value) + ";");
@@ -75,7 +75,7 @@ namespace SAP.Data.OData.Offline.Store
                 {
                     // The filter is used only to reach the cookie manager. It is disposed even if
                     // reading cookies throws.
-                    mFilter.Dispose();
+                    filter.Dispose();
                 }
             }
             return sb.ToString();

@@ -920,7 +920,7 @@ namespace SAP.Data.OData.Offline.Store
         {
             String propName = null;
             ODataProperty prop = null;
-            ODataPropertyMap propMap2 = null;
+            ODataPropertyMap complexPropMap = null;
 
             bool skipProperty = false;
 
@@ -977,10 +977,10 @@ namespace SAP.Data.OData.Offline.Store
                 propName = p.Name;
                 // The complex property gets an empty map of its own, which the recursive call
                 // below fills.
-                propMap2 = new ODataPropertyMap(null); //create intermediate document to hold the complex type's children
-                prop = new ODataProperty(propName, propMap2); //create property node with intermediate document as value
+                complexPropMap = new ODataPropertyMap(null); //create intermediate document to hold the complex type's children
+                prop = new ODataProperty(propName, complexPropMap); //create property node with intermediate document as value
                 propMap.Set(prop); //attach it to its parent
-                AllocatePropertiesOfType(p.GetComplexType(), propMap2, mode);
+                AllocatePropertiesOfType(p.GetComplexType(), complexPropMap, mode);
             }
         }
 

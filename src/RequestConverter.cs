@@ -247,12 +247,12 @@ namespace SAP.Data.OData.Offline.Store
 					break;
 				case ResponseType.EntityType:
 					lodatawinrt.EntityTypeResult entityTypeResult = srcResponse.GetEntityTypeResult();
-					lodatawinrt.EntityTypeInstance entityType = entityTypeResult.GetEntityTypeInstance();
+					lodatawinrt.EntityTypeInstance entityInstance = entityTypeResult.GetEntityTypeInstance();
 					// A null instance leaves the payload null and the type None, yet the status
 					// code is still returned.
-					if (entityType != null) {
+					if (entityInstance != null) {
 						payloadType = ODataType.Entity;
-						payload = ShimConverter.ConvertToShimEntity(entityType, 
+						payload = ShimConverter.ConvertToShimEntity(entityInstance, 
 							entityContainer, entityTypeResult.GetEntityType(), 
 							entityTypeResult.GetEntitySet(), serviceRoot);
 					}

@@ -449,8 +449,8 @@ namespace SAP.Data.OData.Offline.Store
 		ODataMetaNavigationProperty shimNavProp = null;
 		string shimPropName = null;
 		string shimPropType = null;
-        EntityType edmTypeTmp = null;
-        Multiplicity mulTmp = 0;        
+        EntityType targetType = null;
+        Multiplicity targetMultiplicity = 0;        
 
         foreach (NavigationProperty edmProp in type.NavigationProperties)
         {
@@ -458,21 +458,21 @@ namespace SAP.Data.OData.Offline.Store
 
             if (edmProp.FromRole == 1)
             {
-                edmTypeTmp = edmProp.Relationship.End2EntityType;
-                mulTmp = edmProp.Relationship.End2Multiplicity;
+                targetType = edmProp.Relationship.End2EntityType;
+                targetMultiplicity = edmProp.Relationship.End2Multiplicity;
             }
             else
             {
-                edmTypeTmp = edmProp.Relationship.End1EntityType;
-                mulTmp = edmProp.Relationship.End1Multiplicity;
+                targetType = edmProp.Relationship.End1EntityType;
+                targetMultiplicity = edmProp.Relationship.End1Multiplicity;
             }
             
-            shimPropType = edmTypeTmp.GetNamespace().Name + "." + edmTypeTmp.Name;
+            shimPropType = targetType.GetNamespace().Name + "." + targetType.Name;
             
             // The third argument is true only for a "many" (ZeroMore) target end. ZeroOne and One
             // both count as single.
             shimNavProp = new ODataMetaNavigationProperty(shimPropName, shimPropType, 
-                (mulTmp == Multiplicity.ZeroMore));
+                (targetMultiplicity == Multiplicity.ZeroMore));
             shimNavProps[shimPropName] = shimNavProp;            
         }
 	}
@@ -535,7 +535,7 @@ namespace SAP.Data.OData.Offline.Store
 		List<string> typeKeyProperties = null;
 		Dictionary<string, IODataMetaNavigationProperty> typeNavigationProperties = null;
 
-        ODataMetaEntityType odataMetaTmp = null;
+        ODataMetaEntityType odataMetaEntityType = null;
         ODataMetaComplexType odataMetaComplexType = null;
 
         foreach (Namespace ns in edm.Namespaces)
@@ -555,11 +555,11 @@ namespace SAP.Data.OData.Offline.Store
 					ConvertToShimMetadataProperties(edmEntity, typeProperties, typeKeyProperties);
 					ConvertToShimMetadataNavigationProperties(edmEntity, typeNavigationProperties);
 
-                odataMetaTmp = new ODataMetaEntityType(localTypename, 
+                odataMetaEntityType = new ODataMetaEntityType(localTypename, 
                     typeProperties, typeNavigationProperties, null, 
                     typeKeyProperties);
 
-                entityTypes[localTypename] = odataMetaTmp;
+                entityTypes[localTypename] = odataMetaEntityType;
                 
             }
 
