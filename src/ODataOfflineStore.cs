@@ -472,11 +472,11 @@ namespace SAP.Data.OData.Offline.Store
                 // The store counts as open only after the metadata has been read and converted. A
                 // failure above leaves open false.
                 this.open = true;
-            } catch(ODataException e) {
+            } catch(ODataException) {
                 // Progress is optional, so every report checks for null.
                 if (progress != null)
                     progress.Report(StoreOpenState.Error);
-                throw e;
+                throw;
             } finally {
                 openLock.Release();
             }
